@@ -1,0 +1,47 @@
+namespace NAVReportModifier
+{
+    using System;
+    using System.Collections;
+
+    class RDLDataSection : ReportSection
+    {
+        internal override void ApplyMod(Modification mod, Hashtable variables)
+        {
+        }
+
+        internal override ArrayList GetOutputCode(Constants.NavVersionNumber navVersion)
+        {
+            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.v60))
+            {
+                // RDLData only for NAV 2009 or greater
+                return null;
+            }
+
+            ArrayList codelines = new ArrayList();
+
+            // Start of RDLData
+            codelines.Add("  RDLDATA");
+            codelines.Add("  {");
+
+            // Append codelines for RDLData
+            codelines.AddRange(CodeLines);
+
+            if (CodeLines.Count > 0)
+            {
+                if (Convert.ToInt32(navVersion) >= Convert.ToInt32(Constants.NavVersionNumber.v70))
+                {
+                    codelines.Add("    " + "END_OF_RDLDatA".ToUpper());
+                }
+                else
+                {
+                    codelines.Add("    END_OF_RDLDatA");
+                }
+            }
+
+            // End of RDLData
+            codelines.Add("  }");
+
+            return codelines;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace NAVReportModifier
+{
+	internal interface Reader
+	{
+		string ReadLine();
+		bool EndOfReport();
+		void OpenReportFile();
+		void CloseReportFile();
+	}
+}
