@@ -11,7 +11,7 @@ namespace NAVReportModifier
 
         internal override ArrayList GetOutputCode(Constants.NavVersionNumber navVersion)
         {
-            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.v60))
+            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.NAV6))
             {
                 // RDLData only for NAV 2009 or greater
                 return null;
@@ -28,7 +28,7 @@ namespace NAVReportModifier
 
             if (CodeLines.Count > 0)
             {
-                if (Convert.ToInt32(navVersion) >= Convert.ToInt32(Constants.NavVersionNumber.v70))
+                if (Convert.ToInt32(navVersion) >= Convert.ToInt32(Constants.NavVersionNumber.NAV7))
                 {
                     codelines.Add("    " + "END_OF_RDLDatA".ToUpper());
                 }

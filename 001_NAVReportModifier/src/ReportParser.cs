@@ -69,7 +69,7 @@ namespace NAVReportModifier
             array = ps.GetOutputCode(this.reader.Version);
             this.writer.WriteSection(array);
 
-            if (this.reader.Version >= Constants.NavVersionNumber.VERSION_70)
+            if (this.reader.Version >= Constants.NavVersionNumber.NAV7)
             {
                 DataSetSection dss;
                 dss = (DataSetSection)this.reader.GetSection(Structure.SECTION.DATASET);
@@ -89,7 +89,7 @@ namespace NAVReportModifier
                 this.writer.WriteSection(array);
             }
 
-            if (this.reader.Version >= Constants.NavVersionNumber.VERSION_60)
+            if (this.reader.Version >= Constants.NavVersionNumber.NAV6)
             {
                 ReqPageSection req;
                 req = (ReqPageSection)this.reader.GetSection(Structure.SECTION.REQUESTPAGE);
@@ -97,7 +97,7 @@ namespace NAVReportModifier
                 this.writer.WriteSection(array);
             }
 
-            if (this.reader.Version >= Constants.NavVersionNumber.VERSION_70)
+            if (this.reader.Version >= Constants.NavVersionNumber.NAV7)
             {
                 LabelsSection ls;
                 ls = (LabelsSection)this.reader.GetSection(Structure.SECTION.LABELS);
@@ -110,7 +110,7 @@ namespace NAVReportModifier
             array = cs.GetOutputCode(this.reader.Version);
             this.writer.WriteSection(array);
 
-            if (this.reader.Version >= Constants.NavVersionNumber.VERSION_60)
+            if (this.reader.Version >= Constants.NavVersionNumber.NAV6)
             {
                 RDLDataSection rdlds;
                 rdlds = (RDLDataSection)this.reader.GetSection(Structure.SECTION.RDLDATA);
@@ -133,7 +133,7 @@ namespace NAVReportModifier
             {
                 this.modList = new ArrayList();
                 string startPath = Application.StartupPath;
-                startPath = startPath + "\\" + Structure.GetModFile(this.repType);
+                startPath = System.IO.Path.Combine(startPath, Structure.GetModFile(this.repType));
 
                 Modification newMod;
 
@@ -169,16 +169,16 @@ namespace NAVReportModifier
             {
                 try
                 {
-                    if (mod.Section == Structure.SECTION.DATAITEMS && this.reader.Version >= Constants.NavVersionNumber.VERSION_70)
+                    if (mod.Section == Structure.SECTION.DATAITEMS && this.reader.Version >= Constants.NavVersionNumber.NAV7)
                         continue;
 
-                    if (mod.Section == Structure.SECTION.REQUESTFORM && this.reader.Version >= Constants.NavVersionNumber.VERSION_70)
+                    if (mod.Section == Structure.SECTION.REQUESTFORM && this.reader.Version >= Constants.NavVersionNumber.NAV7)
                         continue;
 
-                    if (mod.Section == Structure.SECTION.DATASET && this.reader.Version < Constants.NavVersionNumber.VERSION_70)
+                    if (mod.Section == Structure.SECTION.DATASET && this.reader.Version < Constants.NavVersionNumber.NAV7)
                         continue;
 
-                    if (mod.Section == Structure.SECTION.LABELS && this.reader.Version < Constants.NavVersionNumber.VERSION_70)
+                    if (mod.Section == Structure.SECTION.LABELS && this.reader.Version < Constants.NavVersionNumber.NAV7)
                         continue;
 
                     drs = this.reader.GetSection(mod.Section);
@@ -211,7 +211,7 @@ namespace NAVReportModifier
         {
             this.FindTitleID();
 
-            if (this.reader.Version >= Constants.NavVersionNumber.VERSION_70)
+            if (this.reader.Version >= Constants.NavVersionNumber.NAV7)
             {
                 ArrayList firstDataSetItem = this.GetFirstDataSetItem();
                 this.FindTableType(firstDataSetItem);
@@ -226,7 +226,7 @@ namespace NAVReportModifier
             this.FindReportType();
             this.FindProcessingOnly();
     
-            if (this.reader.Version >= Constants.NavVersionNumber.VERSION_70)
+            if (this.reader.Version >= Constants.NavVersionNumber.NAV7)
             {
                 this.GetNAV7CopyLoopExpr();
                 this.GetCopyLoopIndentationPlusOne();

@@ -25,6 +25,7 @@ namespace NAVReportModifier
             {
                 // Have only one subsection
                 RequestForm requestform = (RequestForm)CodeLines[0];
+                ArrayList sectionLines = this.CodeLines;
 
                 switch ((Structure.SUBSECTION)mod.SubSections[0])
                 {
@@ -37,7 +38,7 @@ namespace NAVReportModifier
                                 break;
                             case Structure.TYPE.TRIGGERS:
                                 this.TriggerList = Structure.GetRequestFormTriggers();
-                                int[] trigOrder;
+                                ArrayList trigOrder;
 
                                 trigOrder = Structure.GetReqFormTriggerOrder();
 
@@ -56,6 +57,7 @@ namespace NAVReportModifier
                 }
 
                 // Update Request Form
+                this.CodeLines = sectionLines;
                 CodeLines[0] = requestform;
             }
 

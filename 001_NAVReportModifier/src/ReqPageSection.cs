@@ -25,6 +25,7 @@ namespace NAVReportModifier
             {
                 // Have only one subsection
                 RequestPage requestpage = (RequestPage)CodeLines[0];
+                ArrayList sectionLines = this.CodeLines;
 
                 switch ((Structure.SUBSECTION)mod.SubSections[0])
                 {
@@ -37,7 +38,7 @@ namespace NAVReportModifier
                                 break;
                             case Structure.TYPE.TRIGGERS:
                                 this.TriggerList = Structure.GetRequestPageTriggers();
-                                int[] trigOrder;
+                                ArrayList trigOrder;
 
                                 trigOrder = Structure.GetReqPageTriggerOrder();
 
@@ -56,6 +57,7 @@ namespace NAVReportModifier
                 }
 
                 // Update Request Page
+                this.CodeLines = sectionLines;
                 CodeLines[0] = requestpage;
             }
 
@@ -69,7 +71,7 @@ namespace NAVReportModifier
         /// <returns>Request Page code</returns>
         internal override ArrayList GetOutputCode(Constants.NavVersionNumber navVersion)
         {
-            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.v60))
+            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.NAV6))
             {
                 // Request Page only for NAV 2009 or greater
                 return null;

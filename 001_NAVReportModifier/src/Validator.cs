@@ -163,7 +163,7 @@ namespace NAVReportModifier
 	internal interface IReport
 	{
 		Report.StatusList Status { get; }
-		bool EnableDalmevel(long newID, string newTitle, string newFilename);
+		bool EnableZetadocs(long newID, string newTitle, string newFilename);
 		bool GetBasicInfo(out long ID, out string Title);
 	}
 }

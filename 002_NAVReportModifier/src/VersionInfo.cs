@@ -1,4 +1,13 @@
 using System;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+[assembly: AssemblyTitle(NAVReportModifier.VersionInfo.Application)]
+[assembly: AssemblyProduct(NAVReportModifier.VersionInfo.Application)]
+[assembly: AssemblyCompany(NAVReportModifier.VersionInfo.CompanyName)]
+[assembly: AssemblyCopyright(NAVReportModifier.VersionInfo.Copyright)]
+[assembly: AssemblyVersion(NAVReportModifier.VersionInfo.AppVersion)]
+[assembly: InternalsVisibleTo("NAVReportModifier.Tests")]
 
 namespace NAVReportModifier
 {
