@@ -132,8 +132,8 @@ namespace NAVReportModifier.Tests
             Convert(output, NavVersionNumber.NAV5, out report);
 
             Assert.True(report.ErrorFlag);
-            Assert.Contains("The report has already been modified: OnAfterGetRecord holds code added by this tool.", report.Errors.ToArray());
-            Assert.Contains("The report has already been modified: The global variables holds code added by this tool.", report.Errors.ToArray());
+            Assert.Contains("The report has already been modified: code added by this tool stands in OnAfterGetRecord.", report.Errors.ToArray());
+            Assert.Contains("The report has already been modified: code added by this tool stands in the global variables.", report.Errors.ToArray());
         }
 
         [Theory]

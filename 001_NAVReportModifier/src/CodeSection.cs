@@ -19,11 +19,11 @@ namespace NAVReportModifier
             switch ((Structure.SUBSECTION)mod.SubSections[0])
             {
                 case Structure.SUBSECTION.VARIABLES:
-                    CheckNotConverted(code.GlobalVariables, "The global variables");
+                    CheckNotConverted(code.GlobalVariables, "the global variables");
                     code.GlobalVariables.AddRange(this.GetNewLines(mod.NewLines, VariablesIndent, true));
                     break;
                 case Structure.SUBSECTION.PROCEDURES:
-                    CheckNotConverted(code.Procedures, "The procedures");
+                    CheckNotConverted(code.Procedures, "the procedures");
 
                     // Before the closing BEGIN END.
                     int index = code.Procedures.Count - 1;

@@ -140,7 +140,7 @@ namespace NAVReportModifier
         {
             if (FindLine(lines, Structure.AddedCodeTag) >= 0)
             {
-                throw new Exceptions.AlreadyConvertedException("The report has already been modified: " + where + " holds code added by this tool.");
+                throw new Exceptions.AlreadyConvertedException("The report has already been modified: code added by this tool stands in " + where + ".");
             }
         }
 

@@ -163,6 +163,15 @@ namespace NAVReportModifier
             text.Dock = DockStyle.Fill;
             text.Lines = File.ReadAllLines(Path.Combine(Application.StartupPath, "README.md"));
             readme.Controls.Add(text);
+            readme.Shown += delegate
+            {
+                // Open at the part on listing a table, which the table message points to:
+                // scrolled up to it from the end, it stands at the top
+                text.Select(text.TextLength, 0);
+                text.ScrollToCaret();
+                text.Select(text.Text.IndexOf("## Listing a table by hand"), 0);
+                text.ScrollToCaret();
+            };
             readme.ShowDialog(this);
         }
     }
