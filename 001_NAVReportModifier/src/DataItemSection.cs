@@ -37,24 +37,13 @@ namespace NAVReportModifier
                 return;
             }
 
-            bool inSection = mod.SubSections.Contains(Structure.SUBSECTION.SECTIONS);
-            string indent = inSection ? SectionPropertiesIndent : PropertiesIndent;
-            this.CodeLines = inSection ? ((Section)dataItem.Sections[0]).Properties : dataItem.Properties;
-            try
+            if (mod.SubSections.Contains(Structure.SUBSECTION.SECTIONS))
             {
-                if (mod.Type == Structure.TYPE.TRIGGERS)
-                {
-                    this.TriggerList = inSection ? Structure.GetSectionTriggers() : Structure.GetDataItemTriggers();
-                    this.ChangeTrigger(mod.Function, mod.NewLines, inSection ? Structure.GetSectionTriggerOrder() : Structure.GetDataItemTriggerOrder(), indent);
-                }
-                else
-                {
-                    this.AddProperties(mod.NewLines, indent);
-                }
+                this.ModifyLines(((Section)dataItem.Sections[0]).Properties, mod, Structure.GetSectionTriggers(), Structure.GetSectionTriggerOrder(), SectionPropertiesIndent);
             }
-            finally
+            else
             {
-                this.CodeLines = dataItems;
+                this.ModifyLines(dataItem.Properties, mod, Structure.GetDataItemTriggers(), Structure.GetDataItemTriggerOrder(), PropertiesIndent);
             }
         }
 
@@ -67,21 +56,11 @@ namespace NAVReportModifier
 
             foreach (DataItem dataItem in this.CodeLines)
             {
-                codelines.Add(DataItemIndent + "{ " + Structure.PropertiesHeader);
-                codelines.Add(DataItemIndent + "  {");
-                codelines.AddRange(dataItem.Properties);
-                codelines.Add(DataItemIndent + "  }");
-                codelines.Add(DataItemIndent + "  " + Structure.SectionsHeader);
-                codelines.Add(DataItemIndent + "  {");
+                AddBlockStart(codelines, DataItemIndent, dataItem.Properties, Structure.SectionsHeader);
 
                 foreach (Section section in dataItem.Sections)
                 {
-                    codelines.Add(SectionIndent + "{ " + Structure.PropertiesHeader);
-                    codelines.Add(SectionIndent + "  {");
-                    codelines.AddRange(section.Properties);
-                    codelines.Add(SectionIndent + "  }");
-                    codelines.Add(SectionIndent + "  " + Structure.ControlsHeader);
-                    codelines.Add(SectionIndent + "  {");
+                    AddBlockStart(codelines, SectionIndent, section.Properties, Structure.ControlsHeader);
 
                     foreach (SectionControl control in section.Controls)
                     {
@@ -99,6 +78,19 @@ namespace NAVReportModifier
             codelines.Add(SectionHeaderIndent + "}");
 
             return codelines;
+        }
+
+        /// <summary>
+        /// Start of a data item or section: its properties, then the header of what it holds
+        /// </summary>
+        private static void AddBlockStart(ArrayList codelines, string indent, ArrayList properties, string header)
+        {
+            codelines.Add(indent + "{ " + Structure.PropertiesHeader);
+            codelines.Add(indent + "  {");
+            codelines.AddRange(properties);
+            codelines.Add(indent + "  }");
+            codelines.Add(indent + "  " + header);
+            codelines.Add(indent + "  {");
         }
     }
 }

@@ -41,23 +41,7 @@ namespace NAVReportModifier
                 dataItem[dataItem.Count - 1] = last.TrimEnd() + ";";
             }
 
-            this.CodeLines = dataItem;
-            try
-            {
-                if (mod.Type == Structure.TYPE.TRIGGERS)
-                {
-                    this.TriggerList = Structure.GetDataItemTriggers();
-                    this.ChangeTrigger(mod.Function, mod.NewLines, Structure.GetDataItemTriggerOrder(), PropertiesIndent);
-                }
-                else
-                {
-                    this.AddProperties(mod.NewLines, PropertiesIndent);
-                }
-            }
-            finally
-            {
-                this.CodeLines = entries;
-            }
+            this.ModifyLines(dataItem, mod, Structure.GetDataItemTriggers(), Structure.GetDataItemTriggerOrder(), PropertiesIndent);
         }
 
         internal override ArrayList GetOutputCode(Constants.NavVersionNumber navVersion)

@@ -104,6 +104,31 @@ namespace NAVReportModifier
         }
 
         /// <summary>
+        /// Apply a properties or trigger modification to lines that the section holds, such as a data item's
+        /// </summary>
+        protected void ModifyLines(ArrayList lines, Modification mod, Hashtable triggers, ArrayList triggerOrder, string indent)
+        {
+            ArrayList sectionLines = this.CodeLines;
+            this.CodeLines = lines;
+            this.TriggerList = triggers;
+            try
+            {
+                if (mod.Type == Structure.TYPE.TRIGGERS)
+                {
+                    this.ChangeTrigger(mod.Function, mod.NewLines, triggerOrder, indent);
+                }
+                else
+                {
+                    this.AddProperties(mod.NewLines, indent);
+                }
+            }
+            finally
+            {
+                this.CodeLines = sectionLines;
+            }
+        }
+
+        /// <summary>
         /// The new lines, indented, with their variable tags replaced; code lines end with the added code comment
         /// </summary>
         protected ArrayList GetNewLines(ArrayList lines, string indent, bool code)
