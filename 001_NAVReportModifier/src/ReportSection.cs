@@ -30,8 +30,6 @@ namespace NAVReportModifier
         protected ReportSection()
         {
             this.CodeLines = new ArrayList();
-            this.Variables = new Hashtable();
-            this.TriggerList = new Hashtable();
         }
 
         internal abstract void ApplyMod(Modification mod, Hashtable variables);
