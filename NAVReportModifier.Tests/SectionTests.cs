@@ -125,7 +125,9 @@ namespace NAVReportModifier.Tests
         public void ARequestFormModKeepsTheSectionWritable()
         {
             ReqFormSection requestForm = (ReqFormSection)Read("nav5-sales-invoice.txt", NavVersionNumber.NAV5).GetSection(Structure.SECTION.REQUESTFORM);
-            Apply(requestForm, "<section>requestform</section><subsection>properties</subsection><type>trigger</type><function>OnOpenForm</function><line>Zd := 1;</line>");
+            string mod = "<section>requestform</section><subsection>properties</subsection><type>trigger</type><function>OnOpenForm</function><line>Zd := 1;</line>";
+            Apply(requestForm, mod);
+            Assert.Throws<Exceptions.AlreadyConvertedException>(() => Apply(requestForm, mod));
 
             Assert.Equal(new object[] { "      Height=3410;", "      OnOpenForm=BEGIN", "                   Zd := 1; //--EQ11.0--", "                 END;", "    }" },
                 requestForm.GetOutputCode(NavVersionNumber.NAV5).GetRange(5, 5).ToArray());

@@ -27,37 +27,43 @@ namespace NAVReportModifier
                 RequestForm requestform = (RequestForm)CodeLines[0];
                 ArrayList sectionLines = this.CodeLines;
 
-                switch ((Structure.SUBSECTION)mod.SubSections[0])
+                try
                 {
-                    case Structure.SUBSECTION.PROPERTIES:
-                        this.CodeLines = requestform.Properties;
-                        switch (mod.Type)
-                        {
-                            case Structure.TYPE.PROPERTIES:
-                                AddProperties(mod.NewLines, PropertiesIndent);
-                                break;
-                            case Structure.TYPE.TRIGGERS:
-                                this.TriggerList = Structure.GetRequestFormTriggers();
-                                ArrayList trigOrder;
+                    switch ((Structure.SUBSECTION)mod.SubSections[0])
+                    {
+                        case Structure.SUBSECTION.PROPERTIES:
+                            this.CodeLines = requestform.Properties;
+                            switch (mod.Type)
+                            {
+                                case Structure.TYPE.PROPERTIES:
+                                    AddProperties(mod.NewLines, PropertiesIndent);
+                                    break;
+                                case Structure.TYPE.TRIGGERS:
+                                    this.TriggerList = Structure.GetRequestFormTriggers();
+                                    ArrayList trigOrder;
 
-                                trigOrder = Structure.GetReqFormTriggerOrder();
+                                    trigOrder = Structure.GetReqFormTriggerOrder();
 
-                                ChangeTrigger(mod.Function, mod.NewLines, trigOrder, PropertiesIndent);
-                                break;
-                            default:
-                                throw new Exception("No such type in DataItem's Properties subsection");
-                        }
+                                    ChangeTrigger(mod.Function, mod.NewLines, trigOrder, PropertiesIndent);
+                                    break;
+                                default:
+                                    throw new Exception("No such type in DataItem's Properties subsection");
+                            }
 
-                        requestform.Properties = this.CodeLines;
-                        break;
+                            requestform.Properties = this.CodeLines;
+                            break;
 
-                    case Structure.SUBSECTION.CONTROLS:
-                        this.CodeLines = requestform.Controls;
-                        break;
+                        case Structure.SUBSECTION.CONTROLS:
+                            this.CodeLines = requestform.Controls;
+                            break;
+                    }
+                }
+                finally
+                {
+                    this.CodeLines = sectionLines;
                 }
 
                 // Update Request Form
-                this.CodeLines = sectionLines;
                 CodeLines[0] = requestform;
             }
 

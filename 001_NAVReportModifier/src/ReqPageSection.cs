@@ -27,37 +27,43 @@ namespace NAVReportModifier
                 RequestPage requestpage = (RequestPage)CodeLines[0];
                 ArrayList sectionLines = this.CodeLines;
 
-                switch ((Structure.SUBSECTION)mod.SubSections[0])
+                try
                 {
-                    case Structure.SUBSECTION.PROPERTIES:
-                        this.CodeLines = requestpage.Properties;
-                        switch (mod.Type)
-                        {
-                            case Structure.TYPE.PROPERTIES:
-                                AddProperties(mod.NewLines, PropertiesIndent);
-                                break;
-                            case Structure.TYPE.TRIGGERS:
-                                this.TriggerList = Structure.GetRequestPageTriggers();
-                                ArrayList trigOrder;
+                    switch ((Structure.SUBSECTION)mod.SubSections[0])
+                    {
+                        case Structure.SUBSECTION.PROPERTIES:
+                            this.CodeLines = requestpage.Properties;
+                            switch (mod.Type)
+                            {
+                                case Structure.TYPE.PROPERTIES:
+                                    AddProperties(mod.NewLines, PropertiesIndent);
+                                    break;
+                                case Structure.TYPE.TRIGGERS:
+                                    this.TriggerList = Structure.GetRequestPageTriggers();
+                                    ArrayList trigOrder;
 
-                                trigOrder = Structure.GetReqPageTriggerOrder();
+                                    trigOrder = Structure.GetReqPageTriggerOrder();
 
-                                ChangeTrigger(mod.Function, mod.NewLines, trigOrder, PropertiesIndent);
-                                break;
-                            default:
-                                throw new Exception("No such type in DataItem's Properties subsection");
-                        }
+                                    ChangeTrigger(mod.Function, mod.NewLines, trigOrder, PropertiesIndent);
+                                    break;
+                                default:
+                                    throw new Exception("No such type in DataItem's Properties subsection");
+                            }
 
-                        requestpage.Properties = this.CodeLines;
-                        break;
+                            requestpage.Properties = this.CodeLines;
+                            break;
 
-                    case Structure.SUBSECTION.CONTROLS:
-                        this.CodeLines = requestpage.Controls;
-                        break;
+                        case Structure.SUBSECTION.CONTROLS:
+                            this.CodeLines = requestpage.Controls;
+                            break;
+                    }
+                }
+                finally
+                {
+                    this.CodeLines = sectionLines;
                 }
 
                 // Update Request Page
-                this.CodeLines = sectionLines;
                 CodeLines[0] = requestpage;
             }
 
