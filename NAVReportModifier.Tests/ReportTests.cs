@@ -86,18 +86,23 @@ namespace NAVReportModifier.Tests
         }
 
         [Theory]
-        [InlineData("nav5-sales-invoice.txt", NavVersionNumber.NAV5)]
-        [InlineData("nav2009-sales-shipment.txt", NavVersionNumber.NAV6)]
-        [InlineData("nav2013-sales-confirmation.txt", NavVersionNumber.NAV7)]
-        public void CreateOutputWritesBackTheSectionsItRead(string name, NavVersionNumber version)
+        [InlineData("nav5-sales-invoice.txt", NavVersionNumber.NAV5, "", "")]
+        [InlineData("nav2009-sales-shipment.txt", NavVersionNumber.NAV6, "", "")]
+        [InlineData("nav2013-sales-confirmation.txt", NavVersionNumber.NAV7, "", "")]
+        // Code between braces is a comment: what holds it goes on after it
+        [InlineData("nav5-sales-invoice.txt", NavVersionNumber.NAV5, "Counter@1001 : Integer;\n", "Counter@1001 : Integer;\n      { Total@1002 : Decimal; }\n\n    PROCEDURE CountUp@1();\n    BEGIN\n      {\n      Counter := 0;\n      }\n      Counter := Counter + 1;\n    END;\n")]
+        [InlineData("nav2009-sales-shipment.txt", NavVersionNumber.NAV6, "ContentArea }", "ContentArea }\n      { 2   ;1   ;Field     ;\n                  SourceExpr=NoOfCopies;\n                  OnValidate=BEGIN\n                               { at least one }\n                               NoOfCopies := ABS(NoOfCopies);\n                             END;\n                              }")]
+        [InlineData("nav2013-sales-confirmation.txt", NavVersionNumber.NAV7, "SETRANGE", "{ one copy more }\n                               SETRANGE")]
+        public void CreateOutputWritesBackTheSectionsItRead(string name, NavVersionNumber version, string oldText, string newText)
         {
+            string input = oldText == string.Empty ? Sample(name) : Variant(name, oldText, newText);
             string first = Path.GetTempFileName();
             string second = Path.GetTempFileName();
-            Write(Sample(name), version, first);
+            Write(input, version, first);
             new Validator(first, version).ReadAndValidate();
             Write(first, version, second);
 
-            Assert.Equal(Normalized(Sample(name)), Normalized(first));
+            Assert.Equal(Normalized(input), Normalized(first));
             Assert.Equal(File.ReadAllText(first), File.ReadAllText(second));
         }
 

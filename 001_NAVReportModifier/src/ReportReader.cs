@@ -500,10 +500,16 @@ namespace NAVReportModifier
         {
             string line = this.pendingLine;
             ArrayList dataSetItem = new ArrayList();
+            int hierarchyLevel = 1;
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("}") && IsValidTag(line, "}"))      // SECTION END
+                if (line.Contains("{") && IsValidTag(line, "{"))
+                {
+                    hierarchyLevel++;
+                }
+
+                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)      // SECTION END
                 {
                     string preCommentString = Structure.GetInfoBefore("}", line);
 
@@ -656,9 +662,15 @@ namespace NAVReportModifier
         {
             string line = this.pendingLine;
             ArrayList procedures = new ArrayList();
+            int hierarchyLevel = 1;
 
             while (!this.input.EndOfReport())
             {
+                if (line.Contains("{") && IsValidTag(line, "{"))
+                {
+                    hierarchyLevel++;
+                }
+
                 // PROCEDURE
                 if ((line.Contains("PROCEDURE") && IsValidTag(line, "PROCEDURE")) || (line.Contains("LOCAL PROCEDURE") && IsValidTag(line, "LOCAL PROCEDURE")))
                 {
@@ -666,7 +678,7 @@ namespace NAVReportModifier
                     GetNextProcedure(ref procedures);
                     break;
                 }
-                if (line.Contains("}") && IsValidTag(line, "}"))
+                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)
                 {
                     procedures.Add(line);
 
@@ -700,10 +712,16 @@ namespace NAVReportModifier
         private void GetNextProcedure(ref ArrayList procedures)
         {
             string line = this.pendingLine;
+            int hierarchyLevel = 1;
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("}") && IsValidTag(line, "}"))
+                if (line.Contains("{") && IsValidTag(line, "{"))
+                {
+                    hierarchyLevel++;
+                }
+
+                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)
                 {
                     procedures.Add(line);
 
@@ -737,10 +755,16 @@ namespace NAVReportModifier
             string line = this.pendingLine;
             ArrayList gVariable = new ArrayList();
             bool varFlag = false;
+            int hierarchyLevel = 1;
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("}") && IsValidTag(line, "}"))
+                if (line.Contains("{") && IsValidTag(line, "{"))
+                {
+                    hierarchyLevel++;
+                }
+
+                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)
                 {
                     // Get Text of BEGIN line just read
                     string preString = Structure.GetInfoBefore("}", line);
@@ -993,10 +1017,16 @@ namespace NAVReportModifier
         {
             string line = this.pendingLine;
             ArrayList nextControl = new ArrayList();
+            int hierarchyLevel = 1;
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("}") && IsValidTag(line, "}"))      // SECTION END
+                if (line.Contains("{") && IsValidTag(line, "{"))
+                {
+                    hierarchyLevel++;
+                }
+
+                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)      // SECTION END
                 {
                     string preCommentString = Structure.GetInfoBefore("}", line);
 
