@@ -160,6 +160,25 @@ namespace NAVReportModifier.Tests
         }
 
         [Fact]
+        public void ARequestPageModIsLeftOutOfANav5Report()
+        {
+            string modFile = Path.Combine(Application.StartupPath, "NAVReportModifications.xml");
+            string mods = File.ReadAllText(modFile);
+            Report report;
+            try
+            {
+                File.WriteAllText(modFile, mods.Replace("</list>", "<modification><section>requestpage</section><subsection>properties</subsection><type>trigger</type><function>OnOpenPage</function><line>NoOfCopies := 3;</line></modification></list>"));
+                Convert(Sample("nav5-sales-invoice.txt"), NavVersionNumber.NAV5, out report);
+
+                Assert.False(report.ErrorFlag, string.Join("\n", report.Errors.ToArray()));
+            }
+            finally
+            {
+                File.WriteAllText(modFile, mods);
+            }
+        }
+
+        [Fact]
         public void ATableListedByHandIsUsed()
         {
             string file = Variant("nav5-sales-invoice.txt", "Table112", "Table99999");

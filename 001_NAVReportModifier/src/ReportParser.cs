@@ -175,6 +175,9 @@ namespace NAVReportModifier
                     if (mod.Section == Structure.SECTION.REQUESTFORM && this.reader.Version >= Constants.NavVersionNumber.NAV7)
                         continue;
 
+                    if (mod.Section == Structure.SECTION.REQUESTPAGE && this.reader.Version < Constants.NavVersionNumber.NAV6)
+                        continue;
+
                     if (mod.Section == Structure.SECTION.DATASET && this.reader.Version < Constants.NavVersionNumber.NAV7)
                         continue;
 
