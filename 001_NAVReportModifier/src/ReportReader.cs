@@ -504,12 +504,7 @@ namespace NAVReportModifier
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("{") && IsValidTag(line, "{"))
-                {
-                    hierarchyLevel++;
-                }
-
-                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)      // SECTION END
+                if (IsBlockEnd(line, ref hierarchyLevel))      // SECTION END
                 {
                     string preCommentString = Structure.GetInfoBefore("}", line);
 
@@ -666,11 +661,6 @@ namespace NAVReportModifier
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("{") && IsValidTag(line, "{"))
-                {
-                    hierarchyLevel++;
-                }
-
                 // PROCEDURE
                 if ((line.Contains("PROCEDURE") && IsValidTag(line, "PROCEDURE")) || (line.Contains("LOCAL PROCEDURE") && IsValidTag(line, "LOCAL PROCEDURE")))
                 {
@@ -678,7 +668,7 @@ namespace NAVReportModifier
                     GetNextProcedure(ref procedures);
                     break;
                 }
-                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)
+                if (IsBlockEnd(line, ref hierarchyLevel))
                 {
                     procedures.Add(line);
 
@@ -716,12 +706,7 @@ namespace NAVReportModifier
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("{") && IsValidTag(line, "{"))
-                {
-                    hierarchyLevel++;
-                }
-
-                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)
+                if (IsBlockEnd(line, ref hierarchyLevel))
                 {
                     procedures.Add(line);
 
@@ -759,12 +744,7 @@ namespace NAVReportModifier
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("{") && IsValidTag(line, "{"))
-                {
-                    hierarchyLevel++;
-                }
-
-                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)
+                if (IsBlockEnd(line, ref hierarchyLevel))
                 {
                     // Get Text of BEGIN line just read
                     string preString = Structure.GetInfoBefore("}", line);
@@ -1021,12 +1001,7 @@ namespace NAVReportModifier
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("{") && IsValidTag(line, "{"))
-                {
-                    hierarchyLevel++;
-                }
-
-                if (line.Contains("}") && IsValidTag(line, "}") && --hierarchyLevel == 0)      // SECTION END
+                if (IsBlockEnd(line, ref hierarchyLevel))      // SECTION END
                 {
                     string preCommentString = Structure.GetInfoBefore("}", line);
 
@@ -1144,6 +1119,22 @@ namespace NAVReportModifier
             }
 
             return currentLine.Contains(tag);
+        }
+
+        /// <summary>
+        /// Whether the line holds the "}" that closes the block, the braces of comments within it counted
+        /// </summary>
+        /// <param name="currentLine"></param>
+        /// <param name="hierarchyLevel">Braces of the block open so far, 1 at its start</param>
+        /// <returns></returns>
+        private bool IsBlockEnd(string currentLine, ref int hierarchyLevel)
+        {
+            if (currentLine.Contains("{") && IsValidTag(currentLine, "{"))
+            {
+                hierarchyLevel++;
+            }
+
+            return currentLine.Contains("}") && IsValidTag(currentLine, "}") && --hierarchyLevel == 0;
         }
 
         #endregion
