@@ -93,6 +93,7 @@ namespace NAVReportModifier.Tests
         [InlineData("nav5-sales-invoice.txt", NavVersionNumber.NAV5, "Counter@1001 : Integer;\n", "Counter@1001 : Integer;\n      { Total@1002 : Decimal; }\n\n    PROCEDURE CountUp@1();\n    BEGIN\n      {\n      Counter := 0;\n      }\n      Counter := Counter + 1;\n    END;\n")]
         [InlineData("nav2009-sales-shipment.txt", NavVersionNumber.NAV6, "ContentArea }", "ContentArea }\n      { 2   ;1   ;Field     ;\n                  SourceExpr=NoOfCopies;\n                  OnValidate=BEGIN\n                               { at least one }\n                               NoOfCopies := ABS(NoOfCopies);\n                             END;\n                              }")]
         [InlineData("nav2013-sales-confirmation.txt", NavVersionNumber.NAV7, "SETRANGE", "{ one copy more }\n                               SETRANGE")]
+        [InlineData("nav2009-sales-shipment.txt", NavVersionNumber.NAV6, "  RDLDATA\n  {\n", "  RDLDATA\n  {\n    <?xml version=\"1.0\"?>\n    END_OF_RDLDATA\n")]
         public void CreateOutputWritesBackTheSectionsItRead(string name, NavVersionNumber version, string oldText, string newText)
         {
             string input = oldText == string.Empty ? Sample(name) : Variant(name, oldText, newText);

@@ -28,14 +28,7 @@ namespace NAVReportModifier
 
             if (CodeLines.Count > 0)
             {
-                if (Convert.ToInt32(navVersion) >= Convert.ToInt32(Constants.NavVersionNumber.NAV7))
-                {
-                    codelines.Add("    " + "END_OF_RDLDatA".ToUpper());
-                }
-                else
-                {
-                    codelines.Add("    END_OF_RDLDatA");
-                }
+                codelines.Add("    " + Structure.RDLDataFooter);
             }
 
             // End of RDLData

@@ -854,7 +854,7 @@ namespace NAVReportModifier
             {
                 line = this.input.ReadLine();
 
-                if (line.ToUpper().Contains("END_OF_RDLDatA".ToUpper()))      // SECTION END
+                if (line.ToUpper().Contains(Structure.RDLDataFooter))      // SECTION END
                 {
                     break;
                 }

@@ -25,7 +25,7 @@ namespace NAVReportModifier
 		internal const string RequestPageHeader = "REQUESTPAGE";
 		internal const string CodeHeader = "CODE";
 		internal const string RDLDataHeader = "RDLDATA";
-		internal const string RDLDataFooter = "END_OF_RDLDatA";
+		internal const string RDLDataFooter = "END_OF_RDLDATA";
 
 		// Global Variable
 		internal const string GlobalVariableHeader = "VAR";
