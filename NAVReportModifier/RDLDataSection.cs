@@ -1,6 +1,5 @@
 namespace NAVReportModifier
 {
-    using System;
     using System.Collections;
 
     class RDLDataSection : ReportSection
@@ -11,7 +10,7 @@ namespace NAVReportModifier
 
         internal override ArrayList GetOutputCode(Constants.NavVersionNumber navVersion)
         {
-            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.NAV6))
+            if (navVersion < Constants.NavVersionNumber.NAV6)
             {
                 // RDLData only for NAV 2009 or greater
                 return null;

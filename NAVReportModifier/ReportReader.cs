@@ -106,7 +106,7 @@ namespace NAVReportModifier
             this.properties.CodeLines = GetProperties();
 
             // Read DataItems and Sections from Dataitems section or Dataset and Sections from Dataset section
-            if (Convert.ToInt32(NAVVersion) >= Convert.ToInt32(Constants.NavVersionNumber.NAV7))
+            if (NAVVersion >= Constants.NavVersionNumber.NAV7)
             {
                 this.dataSet.CodeLines = GetDataSet();
             }
@@ -117,13 +117,13 @@ namespace NAVReportModifier
             }
 
             // Read Request Page only for NAV 2009 or greater
-            if (Convert.ToInt32(NAVVersion) >= Convert.ToInt32(Constants.NavVersionNumber.NAV6))
+            if (NAVVersion >= Constants.NavVersionNumber.NAV6)
             {
                 this.requestPage.CodeLines = this.GetRequestPage();
             }
 
             // Read Labels for NAV 2013 or greater
-            if (Convert.ToInt32(NAVVersion) >= Convert.ToInt32(Constants.NavVersionNumber.NAV7))
+            if (NAVVersion >= Constants.NavVersionNumber.NAV7)
             {
                 this.labels.CodeLines = GetLabels();
             }
@@ -132,7 +132,7 @@ namespace NAVReportModifier
             this.code.CodeLines = GetCode();
 
             // Read RDLData only for NAV 2009 or greater
-            if (Convert.ToInt32(NAVVersion) >= Convert.ToInt32(Constants.NavVersionNumber.NAV6))
+            if (NAVVersion >= Constants.NavVersionNumber.NAV6)
             {
                 this.rdlData.CodeLines = GetRDLData();
             }

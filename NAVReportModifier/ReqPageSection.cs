@@ -77,7 +77,7 @@ namespace NAVReportModifier
         /// <returns>Request Page code</returns>
         internal override ArrayList GetOutputCode(Constants.NavVersionNumber navVersion)
         {
-            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.NAV6))
+            if (navVersion < Constants.NavVersionNumber.NAV6)
             {
                 // Request Page only for NAV 2009 or greater
                 return null;

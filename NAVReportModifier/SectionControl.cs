@@ -66,7 +66,7 @@ namespace NAVReportModifier
 
         public void GetOutputCode(ref ArrayList lines, Constants.NavVersionNumber navVersion)
         {
-            if (Convert.ToInt32(navVersion) < Convert.ToInt32(Constants.NavVersionNumber.NAV6))
+            if (navVersion < Constants.NavVersionNumber.NAV6)
             {
                 // Earlier to 2009, there was no DataSetFieldName
                 // Hence removing it from control
