@@ -4,8 +4,6 @@ using System.Windows.Forms;
 using System.Collections;
 using System.Text.RegularExpressions;
 
-using NAVReportModifier;
-
 namespace NAVReportModifier
 {
     class ReportParser
@@ -141,7 +139,6 @@ namespace NAVReportModifier
                 xDoc.Load(startPath);
 
                 XmlNode xList = xDoc.SelectSingleNode("list");
-                XmlNode xVersion = xDoc.SelectSingleNode("version");
                 XmlNodeList modNodeList;
 
                 modNodeList = xList.SelectNodes("modification");
@@ -405,7 +402,6 @@ namespace NAVReportModifier
         private void FindRecordVar(DataItem firstNAVItem)
         {
             ArrayList item;
-            bool found = false;
             string dataItemVarName = string.Empty;
 
             try
@@ -422,7 +418,6 @@ namespace NAVReportModifier
                 {
                     if (dataItemvarReg.IsMatch(prop))
                     {
-                        found = true;
                         dataItemVarName = prop;
                         break;
                     }
@@ -484,19 +479,15 @@ namespace NAVReportModifier
         {
             try
             {
-                ArrayList item;
                 string result = string.Empty;
-                int tableNo = -1;
                 bool found = false;
-
-                item = firstNAVItem.Properties;
 
                 string regEx = @"(?<!//.*)\s*DataItemTable\s*=\s*Table\d+\s*;";
 
                 Regex dataItemTable = new Regex(regEx);
 
 
-                foreach (string prop in item)
+                foreach (string prop in firstNAVItem.Properties)
                 {
                     if (dataItemTable.IsMatch(prop))
                     {
@@ -511,8 +502,7 @@ namespace NAVReportModifier
                 if (found == false)
                     throw new Exception();
                 
-                tableNo = Convert.ToInt32(result);
-                this.tableNumber = tableNo;
+                this.tableNumber = Convert.ToInt32(result);
             }
             catch
             {
@@ -541,7 +531,6 @@ namespace NAVReportModifier
             try
             {
                 string result = string.Empty;
-                int tableNo = -1;
                 bool found = false;
 
                 string regEx = @"(?<!//.*)\s*DataItemTable\s*=\s*Table\d+\s*;";
@@ -564,8 +553,7 @@ namespace NAVReportModifier
                 if (found == false)
                     throw new Exception();
 
-                tableNo = Convert.ToInt32(result);
-                this.tableNumber = tableNo;
+                this.tableNumber = Convert.ToInt32(result);
             }
             catch
             {

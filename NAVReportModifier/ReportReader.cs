@@ -80,14 +80,7 @@ namespace NAVReportModifier
         /// </summary>
         internal void OpenReport()
         {
-            try
-            {
-                this.input.OpenReportFile();
-            }
-            catch
-            {
-                throw;
-            }
+            this.input.OpenReportFile();
         }
 
         /// <summary>
