@@ -160,7 +160,7 @@ namespace NAVReportModifier
         /// </summary>
         internal void ApplyModifications()
         {
-            ReportSection drs;
+            ReportSection section;
 
             foreach (Modification mod in this.modList)
             {
@@ -181,9 +181,9 @@ namespace NAVReportModifier
                     if (mod.Section == Structure.SECTION.LABELS && this.reader.Version < Constants.NavVersionNumber.NAV7)
                         continue;
 
-                    drs = this.reader.GetSection(mod.Section);
-                    drs.ApplyMod(mod, this.variables);
-                    this.reader.SetSection(mod.Section, drs);
+                    section = this.reader.GetSection(mod.Section);
+                    section.ApplyMod(mod, this.variables);
+                    this.reader.SetSection(mod.Section, section);
                 }
                 catch (Exceptions.AlreadyConvertedException ex)
                 {
@@ -439,21 +439,21 @@ namespace NAVReportModifier
         {
             try 
             {
-                DataItemSection info = this.reader.DataItems;
-                if (info == null)
+                DataItemSection dataItems = this.reader.DataItems;
+                if (dataItems == null)
                     throw new Exception();
 
-                DataItem firstDataSort = (DataItem)info.CodeLines[0];
+                DataItem firstDataItem = (DataItem)dataItems.CodeLines[0];
 
-                for(int i = 1; i < info.CodeLines.Count; i++)
+                for(int i = 1; i < dataItems.CodeLines.Count; i++)
                 {
-                    DataItem myDataItem = (DataItem)info.CodeLines[i];
-                    int indent = myDataItem.GetDataItemIndent();
+                    DataItem dataItem = (DataItem)dataItems.CodeLines[i];
+                    int indent = dataItem.GetDataItemIndent();
                     if (indent != 0)
                         break;
-                    firstDataSort = myDataItem;
+                    firstDataItem = dataItem;
                 }
-                return firstDataSort;
+                return firstDataItem;
             }
             catch 
             {
@@ -467,8 +467,8 @@ namespace NAVReportModifier
         /// <returns>The first dataitem</returns>
         private ArrayList GetFirstDataSetItem()
         {
-            DataSetSection info = this.reader.DataSet;
-            return (ArrayList)info.CodeLines[0];
+            DataSetSection dataSet = this.reader.DataSet;
+            return (ArrayList)dataSet.CodeLines[0];
         }
 
         /// <summary>
