@@ -78,14 +78,14 @@ namespace NAVReportModifier.Utilities
 		{
 			XmlSerializer serializer = new XmlSerializer(typeof(TableSettings));
 
-			using (StreamWriter writer = new StreamWriter(File.Create(filename), Encoding.GetEncoding(437)))
+			using (StreamWriter writer = new StreamWriter(File.Create(filename), Encoding.GetEncoding(FileReader.CodePage)))
 				serializer.Serialize(writer, this);
         }
 
         public static TableSettings Load(string filename)
 		{
             TableSettings settings = null;
-			using (StreamReader reader = new StreamReader(filename, Encoding.GetEncoding(437)))
+			using (StreamReader reader = new StreamReader(filename, Encoding.GetEncoding(FileReader.CodePage)))
 				{
                     XmlSerializer serializer = new XmlSerializer(typeof(TableSettings));
                     settings = serializer.Deserialize(reader) as TableSettings;
