@@ -586,17 +586,9 @@ namespace NAVReportModifier
 
             while (!this.input.EndOfReport())
             {
-                if (line.Contains("{") && IsValidTag(line, "{"))
+                if (IsBlockEnd(line, ref hierarchyLevel))
                 {
-                    hierarchyLevel++;
-                }
-                if (line.Contains("}") && IsValidTag(line, "}"))
-                {
-                    hierarchyLevel--;
-                    if (hierarchyLevel == 0)
-                    {
-                        break;
-                    }
+                    break;
                 }
                 if (line != string.Empty)
                 {
